@@ -665,22 +665,22 @@ namespace Pelmevia.ZenviNix
         }
         public void GoToFirstPage()
         {
-            SetCurrentPage(LabelEngineCommon.PrintNavigte.First);
+            SetCurrentPrintPage(LabelEngineCommon.PrintNavigte.First);
         }
 
         public void GoToPrevPage()
         {
-            SetCurrentPage(LabelEngineCommon.PrintNavigte.Previous);
+            SetCurrentPrintPage(LabelEngineCommon.PrintNavigte.Previous);
         }
 
         public void GoToNextPage()
         {
-            SetCurrentPage(LabelEngineCommon.PrintNavigte.Next);
+            SetCurrentPrintPage(LabelEngineCommon.PrintNavigte.Next);
         }
 
         public void GoToLastPage()
         {
-            SetCurrentPage(LabelEngineCommon.PrintNavigte.Last);
+            SetCurrentPrintPage(LabelEngineCommon.PrintNavigte.Last);
         }
 
         /// <summary>

@@ -1,0 +1,11 @@
+namespace Pelmevia.Utility
+{
+    /// <summary>
+    /// How much a log line matters.
+    /// </summary>
+    public enum WtLogLevel
+    {
+        Debug,
+        Error
+    }
+}
