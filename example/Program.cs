@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Printing;
 using System.Windows.Controls;
 using DiagramDesigner;
 using LabelEngineCommon;
@@ -15,8 +16,11 @@ namespace ZenviNix.Example
     /// </summary>
     public static class Program
     {
+        /// <summary>
+        /// Prints to the queue named by the first argument, else to the default queue.
+        /// </summary>
         [STAThread]
-        public static void Main()
+        public static void Main(string[] args)
         {
             CanvasModel canvas = new CanvasModel();
             canvas.ChildItems.Add(CreateItem("ProductName", ElementType.StaticText, MappedTypeMode.Database, 0.1, 0.05,
@@ -65,11 +69,13 @@ namespace ZenviNix.Example
             {
                 NumberOfCopies = 2,
                 SpecifyNumberOfLabelsIsChecked = true,
-                SpecifyNumberOfLabel = 2
+                SpecifyNumberOfLabel = 2,
+                PrinterName = args.Length > 0 ? args[0] : LocalPrintServer.GetDefaultPrintQueue().Name
             };
 
             PrintEngine engine = new PrintEngine(canvas, pageSetup, products, printProperty, "Example.lbl");
             engine.LabelEngineMode = LabelEngineMode.Full;
+            Console.WriteLine("Printer: {0}", printProperty.PrinterName);
             Console.WriteLine("TotalPages: {0}", engine.TotalPages);
             Console.WriteLine("TotalPrints: {0}", engine.TotalPrints);
             Console.WriteLine("TotalPrompts: {0}", engine.TotalPrompts);

@@ -1017,11 +1017,11 @@ namespace Pelmevia.ZenviNix
                       as Image;
                     if (image.Source != null)
                     {
-                        // With no resizing, the copy takes the picture's own size. This holds only
-                        // when the source is a BitmapImage.
+                        // With no resizing, the copy takes the picture's own size, read through
+                        // BitmapSource, the base of a BitmapImage and of XamlReader's BitmapFrame.
                         if (item.AutoSize ==  AutoSizeType.None)
                         {
-                            BitmapImage sourceBMap = (image as Image).Source as BitmapImage;
+                            BitmapSource sourceBMap = (image as Image).Source as BitmapSource;
                             deepItem.Width = sourceBMap.Width;
                             deepItem.Height = sourceBMap.Height;
                         }

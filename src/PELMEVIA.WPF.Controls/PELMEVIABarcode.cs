@@ -60,7 +60,8 @@ namespace PELMEVIA.WPF.Controls
 
         /// <summary>
         /// Sets the text shown under the code: the caption that a concatenation built, else the
-        /// raw value; none when readable text cannot be assigned.
+        /// raw value, put through the caption format of the item this is the part of; none when
+        /// readable text cannot be assigned.
         /// </summary>
         public void ApplyFormat(string code, string caption, MappedTypeMode mappedType)
         {
@@ -70,7 +71,9 @@ namespace PELMEVIA.WPF.Controls
             }
             else
             {
-                HumanReadableText = mappedType == MappedTypeMode.Concatenate ? caption : code;
+                string text = mappedType == MappedTypeMode.Concatenate ? caption : code;
+                BarcodeDesignerItem item = TemplatedParent as BarcodeDesignerItem;
+                HumanReadableText = item != null && item.FormattingCaptionM != null ? item.FormattingCaptionM.GetFormattedString(text) : text;
             }
         }
 
