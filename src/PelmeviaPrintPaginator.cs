@@ -72,8 +72,9 @@ namespace Pelmevia.ZenviNix
                 PELMEVIA.Common.BL.Logger.Log(Pelmevia.Utility.WtLogLevel.Debug, "PelmeviaPrintPaginator", "GetPage", string.Format("PelmeviaPrintPaginator >> Error at Page: {0}.", pageNumber), ex.StackTrace.ToString());
                 StopAtPage(pageNumber);
                 printEngine.CancelPrintProgressBar();
+                // The print fails with the error, rather than handing the writer no page.
+                throw;
             }
-            return null;
         }
 
         #endregion

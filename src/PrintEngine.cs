@@ -584,13 +584,15 @@ namespace Pelmevia.ZenviNix
                         if (pqQueue != null)
                         {
                             LabelPrintDialog.PrintTicket.PageOrientation = pqQueue.UserPrintTicket.PageOrientation;
+                            pqQueue.Dispose();
                         }
                     }
                     //ensure the pagemediasize set correctly. Some times there are some subtle unit difference cause input different than chooseable size
 
                     PageMediaSize pm = new PageMediaSize(printPageSize.Width, printPageSize.Height);
                     // PageMediaSize takes 1/96-inch units, the same as the printable area above.
-                    printQueue.DefaultPrintTicket.PageMediaSize = pm;
+                    // It is set on the dialog's ticket, the one PrintDocument prints the job with.
+                    LabelPrintDialog.PrintTicket.PageMediaSize = pm;
                     PrintTicket defualtPT = LabelPrintDialog.PrintTicket;
                     PrintTicketConverter _defualtPrintTicketConverter =
                         new PrintTicketConverter(printQueue.FullName,
@@ -610,10 +612,11 @@ namespace Pelmevia.ZenviNix
                     // queue and not to the one the dialog had.
                     LabelPrintDialog.PrintQueue =printQueue; 
                     LabelPrintDialog.PrintDocument(_currentPrintPaginator, "PelmeviaLabeler V7 print");
-                    // Set after PrintDocument, so it only affects later jobs from this dialog.
+                    // The dialog's ticket keeps this size for later jobs from this dialog.
                     LabelPrintDialog.PrintTicket.PageMediaSize = new PageMediaSize(printPageSize.Width, printPageSize.Height);
 
                     defualtPT = null;
+                    _defualtPrintTicketConverter.Dispose();
                     _defualtPrintTicketConverter = null;
                     ptContent = null;
                     if (settingChanged == true)
@@ -637,8 +640,13 @@ namespace Pelmevia.ZenviNix
             finally
             {
                 // Folds the last-printed serial indexes gathered while building pages into the
-                // serial models, whether or not anything printed.
-                UpdateLastPrintIndexNumber();
+                // serial models only when the job printed, then forgets them, so that a later job
+                // does not apply them again.
+                if (isPrinted)
+                {
+                    UpdateLastPrintIndexNumber();
+                }
+                _lastPrintIndexNumbers.Clear();
                 // Collect, wait for finalizers, then collect again, so objects released by
                 // finalizers of the many copied visuals are reclaimed too.
                 GC.Collect(2, GCCollectionMode.Forced);
@@ -1090,7 +1098,7 @@ namespace Pelmevia.ZenviNix
         }
 
         /// <summary>
-        /// Previous and Next are not bounded here; Previous from page 1 gives page 0.
+        /// Previous stops at page 1 and Next at the last page.
         /// </summary>
         private void SetCurrentPage(LabelEngineCommon.PrintNavigte dir)
         {
@@ -1100,10 +1108,16 @@ namespace Pelmevia.ZenviNix
                     CurrentPage = 1;
                     break;
                 case PrintNavigte.Previous:
-                    CurrentPage--;
+                    if (CurrentPage > 1)
+                    {
+                        CurrentPage--;
+                    }
                     break;
                 case PrintNavigte.Next:
-                    CurrentPage++;
+                    if (CurrentPage < TotalPages)
+                    {
+                        CurrentPage++;
+                    }
                     break;
                 case PrintNavigte.Last:
                     CurrentPage = TotalPages;
@@ -1561,8 +1575,17 @@ namespace Pelmevia.ZenviNix
                     }    
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // A page that fails to build is not passed off as valid: printing stops with the
+                // error, and the preview shows the error label in place of the page.
+                LabelEngineLogger.Log(WtLogLevel.Error, ex.Message, ex.StackTrace.ToString());
+                if (!IsPrintPreview)
+                {
+                    throw;
+                }
+                labelTable = new Grid();
+                labelTable.Children.Add(CreateErrorContent());
             }
             return labelTable;
         }
@@ -1632,9 +1655,8 @@ namespace Pelmevia.ZenviNix
             _printerproperty.PrinterName = LabelPrintDialog.PrintQueue.Name;
             _printerproperty.UpdateUIPrinterProperty();
 
-            // Integer division: page 3 of 5 gives 0, and only the last page gives 1. TotalPages of
-            // 0 throws DivideByZeroException.
-            ProgressValue = (CurrentPage / TotalPages);
+            // Percent of the pages reached: page 3 of 5 gives 60; no pages gives 0.
+            ProgressValue = TotalPages > 0 ? CurrentPage * 100 / TotalPages : 0;
         }
 
         /// <summary>
@@ -1687,7 +1709,7 @@ namespace Pelmevia.ZenviNix
             ref int dsRowNumber, ref int labelCounter, ref int labelTotal, ref int copyCounter,
             ref int copyTotal, ref int promptNumber)
         {
-            int copies = _printerproperty.NumberOfCopies;
+            int copies = TotalCopies;
             bool consecutive = _printerproperty.AsConsecutiveLabels;
             int blanks = GetTotalBlanks();
             int printedLabels = (TotalPrints - blanks);
@@ -1710,8 +1732,7 @@ namespace Pelmevia.ZenviNix
                             // Collated, no data source. Example: copies 2 and 6 printed labels
                             // give labelTotal 3. Prints 1..6 then get snRowNumber 0,1,2,0,1,2,
                             // labelCounter 1,2,3,1,2,3 and copyCounter 1,1,1,2,2,2, so the whole
-                            // set prints once and then again. If there are fewer printed labels
-                            // than copies, labelTotal is 0 and the modulo divides by zero.
+                            // set prints once and then again.
                             if (!consecutive)
                             {
                                 //counters for sn objects
@@ -1745,12 +1766,11 @@ namespace Pelmevia.ZenviNix
                     else
                     {
                         // With a data source, printedLabels is copies x labels x rows. A table
-                        // with zero rows makes the division on the next line throw
-                        // DivideByZeroException before the row check below is reached.
+                        // with zero rows keeps labelTotal at printedLabels / copies.
                         int nTolalItmes = _dataSourceTable.Rows.Count;
-                        labelTotal = (printedLabels / copies) / nTolalItmes;
                         if ((printedLabels > 0) && (nTolalItmes > 0))//_dataSourceTable is not null
                         {
+                            labelTotal = (printedLabels / copies) / nTolalItmes;
                             // Collated with a data source. Example: copies 2, rows 2 and labels 3
                             // give 12 printed labels and nRangePerDBItem 3. Prints 1-3 use row 0,
                             // 4-6 row 1, 7-9 row 0 again and 10-12 row 1. snRowNumber and
@@ -1963,7 +1983,7 @@ namespace Pelmevia.ZenviNix
         {
             if (!IsDynamicColumn)
             {
-                return (TotalPrints - TotalBlanks) / _printerproperty.NumberOfCopies;
+                return (TotalPrints - TotalBlanks) / TotalCopies;
             }
             else
             {
@@ -2245,9 +2265,8 @@ namespace Pelmevia.ZenviNix
                     if (!copyObjects.Contains(copyObject))
                         copyObjects.Add(copyObject);
                 }
-                // Every label that gets this far counts as built, whatever the setters reported
-                // through result.
-                result = new KeyValuePair<bool, Canvas>(setValueSuccessfully, labelCanvas);
+                // A failure that a setter reported through result stays, so the error label shows.
+                result = new KeyValuePair<bool, Canvas>(setValueSuccessfully && result.Key, labelCanvas);
             }
             catch (Exception)
             {
@@ -2303,6 +2322,8 @@ namespace Pelmevia.ZenviNix
                                 bi.BeginInit();
                                 MemoryStream stream = new MemoryStream();
                                 simg.Save(stream, ImageFormat.Bmp);
+                                simg.Dispose();
+                                ms.Dispose();
                                 stream.Seek(0, SeekOrigin.Begin);
                                 bi.StreamSource = stream;
                                 bi.EndInit();
@@ -3183,7 +3204,7 @@ namespace Pelmevia.ZenviNix
         }
 
         /// <summary>
-        /// Same as SetCurrentPage, but bounded to 1..TotalPages.
+        /// Like SetCurrentPage, bounded to 1..TotalPages.
         /// </summary>
         private void SetCurrentPrintPage(LabelEngineCommon.PrintNavigte direction)
         {

@@ -50,7 +50,7 @@ namespace Pelmevia.ZenviNix.Shared
         /// <param name="culture">The culture to use in the converter</param>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return new System.NotImplementedException();
+            throw new System.NotImplementedException();
         }
     }
     #endregion
