@@ -1655,8 +1655,9 @@ namespace Pelmevia.ZenviNix
             _printerproperty.PrinterName = LabelPrintDialog.PrintQueue.Name;
             _printerproperty.UpdateUIPrinterProperty();
 
-            // Percent of the pages reached: page 3 of 5 gives 60; no pages gives 0.
-            ProgressValue = TotalPages > 0 ? CurrentPage * 100 / TotalPages : 0;
+            // Percent of the pages reached, from the page total set above: page 3 of 5 gives 60; no
+            // pages gives 0.
+            ProgressValue = _printerproperty.TotalPages > 0 ? CurrentPage * 100 / _printerproperty.TotalPages : 0;
         }
 
         /// <summary>
