@@ -265,7 +265,7 @@ namespace Pelmevia.ZenviNix
                 }
             }
         }
-        public List<List<IxviRio>> PromptValues { get; set; }
+        public List<List<PelmeviaPrompt>> PromptValues { get; set; }
         public bool IsWarned;
         public bool IsContinueOnOutBoundaryOnPrint;
         public string DataSourceFileName
@@ -2399,13 +2399,13 @@ namespace Pelmevia.ZenviNix
                         {
                             if (promptNumber < PromptValues.Count)
                             {
-                                List<IxviRio> promptList = PromptValues[promptNumber];
+                                List<PelmeviaPrompt> promptList = PromptValues[promptNumber];
                                 if (promptList != null)
                                 {
-                                    IxviRio PelmeviaPrompt = promptList.Where(p => p.ObjectName == copyObject.ObjectName).FirstOrDefault();
-                                    if (PelmeviaPrompt != null)
+                                    PelmeviaPrompt pelmeviaPrompt = promptList.Where(p => p.ObjectName == copyObject.ObjectName).FirstOrDefault();
+                                    if (pelmeviaPrompt != null)
                                     {
-                                        var s1 = PelmeviaPrompt.ObjectValue;
+                                        var s1 = pelmeviaPrompt.ObjectValue;
                                         BitmapImage bi = new BitmapImage();
                                         bi.BeginInit();
                                         bi.UriSource = new Uri(s1);
@@ -2566,14 +2566,14 @@ namespace Pelmevia.ZenviNix
                         {
                             if (promptNumber < PromptValues.Count)
                             {
-                                List<IxviRio> promptList = PromptValues[promptNumber];
+                                List<PelmeviaPrompt> promptList = PromptValues[promptNumber];
                                 if (promptList != null)
                                 {
-                                    IxviRio PelmeviaPrompt = promptList.Where(p => p.ObjectName == copyObject.ObjectName).FirstOrDefault();
-                                    if (PelmeviaPrompt != null)
+                                    PelmeviaPrompt pelmeviaPrompt = promptList.Where(p => p.ObjectName == copyObject.ObjectName).FirstOrDefault();
+                                    if (pelmeviaPrompt != null)
                                     {
-                                        objectText.Text = GetFormattedValue(copyObject, PelmeviaPrompt.ObjectValue);
-                                        copyObject.Tag = PelmeviaPrompt.ObjectValue; //save the orginal calculated value, may for latter use
+                                        objectText.Text = GetFormattedValue(copyObject, pelmeviaPrompt.ObjectValue);
+                                        copyObject.Tag = pelmeviaPrompt.ObjectValue; //save the orginal calculated value, may for latter use
                                     }
                                 }
                             }
@@ -2774,10 +2774,10 @@ namespace Pelmevia.ZenviNix
                         {
                             if (promptNumber < PromptValues.Count)
                             {
-                                List<IxviRio> promptList = PromptValues[promptNumber];
+                                List<PelmeviaPrompt> promptList = PromptValues[promptNumber];
                                 if (promptList != null)
                                 {
-                                    IxviRio pelmeviaPrompt = promptList.Where(p => p.ObjectName == copyObject.ObjectName).FirstOrDefault();
+                                    PelmeviaPrompt pelmeviaPrompt = promptList.Where(p => p.ObjectName == copyObject.ObjectName).FirstOrDefault();
                                     if (pelmeviaPrompt != null)
                                     {
                                         objectText.ActualCode = pelmeviaPrompt.ObjectValue;
@@ -3139,13 +3139,13 @@ namespace Pelmevia.ZenviNix
                             // promptNumber past the end of PromptValues throws
                             // ArgumentOutOfRangeException; BuildOneLabel catches it and shows the
                             // error label.
-                            List<IxviRio> promptList = PromptValues[promptNumber];
+                            List<PelmeviaPrompt> promptList = PromptValues[promptNumber];
                             if (promptList != null)
                             {
-                                IxviRio PelmeviaPrompt = promptList.Where(p => p.ObjectName == stringBuilderPrompName).FirstOrDefault();
-                                if (PelmeviaPrompt != null)
+                                PelmeviaPrompt pelmeviaPrompt = promptList.Where(p => p.ObjectName == stringBuilderPrompName).FirstOrDefault();
+                                if (pelmeviaPrompt != null)
                                 {
-                                    subValue = PelmeviaPrompt.ObjectValue;
+                                    subValue = pelmeviaPrompt.ObjectValue;
                                 }
                             }
                         }

@@ -1,8 +1,0 @@
-namespace Pelmevia.ZenviNix
-{
-    public class IxviRio
-    {
-        public string ObjectName { get; set; }
-        public string ObjectValue { get; set; }
-    }
-}
