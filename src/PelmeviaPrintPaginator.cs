@@ -37,9 +37,9 @@ namespace Pelmevia.ZenviNix
                 PELMEVIA.Common.BL.Logger.Log(Pelmevia.Utility.WtLogLevel.Debug, string.Format("PelmeviaPrintPaginator >> Getting Page: {0}", pageNumber));
                 int Min = 1;
                 int Max = _pageCount;
-                int CurrentPageNumber = pageNumber = pageNumber + 1;
+                pageNumber = pageNumber + 1;
                 if (pageNumber == 1)
-                    printEngine.ShowPrintProgess(false, Min, Max, CurrentPageNumber, ((CurrentPageNumber - Min + 1) * 100) / (Max - Min + 1), 0, 0);
+                    printEngine.ShowPrintProgess(false, Min, Max, pageNumber, ((pageNumber - Min + 1) * 100) / (Max - Min + 1), 0, 0);
 
                 DateTime _prevTime = DateTime.Now;
 
@@ -50,8 +50,8 @@ namespace Pelmevia.ZenviNix
 
                 DateTime _curTime = DateTime.Now;
                 double Diff = (_curTime - _prevTime).TotalMilliseconds;
-                double _estimateTime = Diff * (PageCount - CurrentPageNumber);
-                printEngine.ShowPrintProgess(false, Min, Max, CurrentPageNumber, ((CurrentPageNumber - Min + 1) * 100) / (Max - Min + 1), 0, (int)_estimateTime);
+                double _estimateTime = Diff * (PageCount - pageNumber);
+                printEngine.ShowPrintProgess(false, Min, Max, pageNumber, ((pageNumber - Min + 1) * 100) / (Max - Min + 1), 0, (int)_estimateTime);
 
                 if (printEngine.LabelEngineMode == LabelEngineCommon.LabelEngineMode.Full
                     && printEngine.IsWarned

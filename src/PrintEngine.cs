@@ -488,7 +488,7 @@ namespace Pelmevia.ZenviNix
                     if ((LabelEngineMode == LabelEngineMode.LabelerMain && IsQuietMode == false) || (PrinterName == null || PrinterName.Trim().Length == 0))
                     {
                         bool? result = LabelPrintDialog.ShowDialog();
-                        if ((result != null) && (bool)result == true)
+                        if (result == true)
                         {
                             bPrint = true;
                         }
@@ -821,7 +821,7 @@ namespace Pelmevia.ZenviNix
             bool hasFormattingString = false;
             if (item.ItemType == ElementType.Barcode)
             {
-                barcodeDesignerItem = (((ContentControl)item).Content as BarcodeDesignerItem);
+                barcodeDesignerItem = item.Content as BarcodeDesignerItem;
                 hasFormattingString = barcodeDesignerItem != null && barcodeDesignerItem.FormattingValueM != null &&
                     barcodeDesignerItem.FormattingValueM.HasFormattingString;
                 if (hasFormattingString)
@@ -831,7 +831,7 @@ namespace Pelmevia.ZenviNix
             }
             else if (item.ItemType == ElementType.StaticText)
             {
-                staticTextDesignerItem = (((ContentControl)item).Content as StaticTextDesignerItem);
+                staticTextDesignerItem = item.Content as StaticTextDesignerItem;
                 hasFormattingString = (staticTextDesignerItem != null &&
                     staticTextDesignerItem.FormattingValueM != null && staticTextDesignerItem.FormattingValueM.HasFormattingString);
 
@@ -976,10 +976,9 @@ namespace Pelmevia.ZenviNix
             DesignerItem originalDesignerItem = (deepItem.Content as DesignerItem);
             List<DesignerItem> itemList = new List<DesignerItem>();
             itemList.Add(item);//only need original item
-            IEnumerable<DesignerItem> itemColl = itemList;
             // Only the original item is serialized. Its settings are then read back into the copy
             // through FromXml, using the content XAML captured in GenerateEachContentXaml.
-            root.Add(CanvasBL.SerializeDesignerItems(itemColl, _canvas, dictContentXaml));
+            root.Add(CanvasBL.SerializeDesignerItems(itemList, _canvas, dictContentXaml));
 
 
             XElement designerItems = root.Elements("DesignerItems")
@@ -1029,7 +1028,7 @@ namespace Pelmevia.ZenviNix
                         // BitmapSource, the base of a BitmapImage and of XamlReader's BitmapFrame.
                         if (item.AutoSize ==  AutoSizeType.None)
                         {
-                            BitmapSource sourceBMap = (image as Image).Source as BitmapSource;
+                            BitmapSource sourceBMap = image.Source as BitmapSource;
                             deepItem.Width = sourceBMap.Width;
                             deepItem.Height = sourceBMap.Height;
                         }
@@ -1648,8 +1647,8 @@ namespace Pelmevia.ZenviNix
             PrintCapabilities capabilities = LabelPrintDialog.PrintQueue.GetPrintCapabilities();
             if (capabilities != null)
             {
-                _printerproperty.PageSizeHeight = (double)(capabilities.PageImageableArea.ExtentHeight + 2 * capabilities.PageImageableArea.OriginHeight);
-                _printerproperty.PageSizeWidth = (double)(capabilities.PageImageableArea.ExtentWidth + 2 * capabilities.PageImageableArea.OriginWidth);
+                _printerproperty.PageSizeHeight = capabilities.PageImageableArea.ExtentHeight + 2 * capabilities.PageImageableArea.OriginHeight;
+                _printerproperty.PageSizeWidth = capabilities.PageImageableArea.ExtentWidth + 2 * capabilities.PageImageableArea.OriginWidth;
             }
 
             _printerproperty.PrinterName = LabelPrintDialog.PrintQueue.Name;
@@ -2022,7 +2021,7 @@ namespace Pelmevia.ZenviNix
         private int GetTotalPages()
         {
             int labelsOnPage = _pageSetup.LabelsAccross * _pageSetup.LabelsDown;
-            return (int)Math.Ceiling((double)TotalPrints / (double)labelsOnPage);
+            return (int)Math.Ceiling((double)TotalPrints / labelsOnPage);
         }
 
         /// <summary>
@@ -2294,9 +2293,9 @@ namespace Pelmevia.ZenviNix
             {
                 case MappedTypeMode.Database:
                     // "None" marks an unmapped column; the design-time picture is kept.
-                    if (((copyObject.Content as ContentControl) as PictureDesignerItem).MappedColumn.Equals("None"))
+                    if ((copyObject.Content as PictureDesignerItem).MappedColumn.Equals("None"))
                         break;
-                    int nDBColumnIndex = _dataSourceTable.Columns.IndexOf(((copyObject.Content as ContentControl) as PictureDesignerItem).MappedColumn);
+                    int nDBColumnIndex = _dataSourceTable.Columns.IndexOf((copyObject.Content as PictureDesignerItem).MappedColumn);
                     if (nDBColumnIndex == -1)
                         break;
 
@@ -2405,10 +2404,9 @@ namespace Pelmevia.ZenviNix
                                     PelmeviaPrompt pelmeviaPrompt = promptList.Where(p => p.ObjectName == copyObject.ObjectName).FirstOrDefault();
                                     if (pelmeviaPrompt != null)
                                     {
-                                        var s1 = pelmeviaPrompt.ObjectValue;
                                         BitmapImage bi = new BitmapImage();
                                         bi.BeginInit();
-                                        bi.UriSource = new Uri(s1);
+                                        bi.UriSource = new Uri(pelmeviaPrompt.ObjectValue);
                                         if (!double.IsNaN(obj.Width))
                                         { bi.DecodePixelWidth = (int)obj.Width; }
                                         if (!double.IsNaN(obj.Height))
@@ -2880,7 +2878,6 @@ namespace Pelmevia.ZenviNix
                         }
                         objectText.ActualCode = sCodeValue;
                         objectText.Code = GetFormattedValue(copyObject, sCodeValue);
-                        string sFormattedDataForCaption = GetFormattedValue(copyObject, sCaption);
                     }
                     break;
                 default:
@@ -2959,11 +2956,9 @@ namespace Pelmevia.ZenviNix
             BarcodeDesignerItem barcodeDesigner = copyObject.Content as BarcodeDesignerItem;
             if (objectText.CanAssignHumanReadableText)
             {
-                bool hasFormattingValueString = false;
-                hasFormattingValueString = (barcodeDesigner != null && barcodeDesigner.FormattingValueM != null &&
+                bool hasFormattingValueString = (barcodeDesigner != null && barcodeDesigner.FormattingValueM != null &&
                    barcodeDesigner.FormattingValueM.HasFormattingString);
-                bool hasFormattingCaptionString = false;
-                hasFormattingCaptionString = (barcodeDesigner != null && barcodeDesigner.FormattingCaptionM != null &&
+                bool hasFormattingCaptionString = (barcodeDesigner != null && barcodeDesigner.FormattingCaptionM != null &&
                    barcodeDesigner.FormattingCaptionM.HasFormattingString);
                 if (!hasFormattingValueString && !hasFormattingCaptionString)
                 {
