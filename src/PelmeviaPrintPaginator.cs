@@ -35,23 +35,23 @@ namespace Pelmevia.ZenviNix
             try
             {
                 PELMEVIA.Common.BL.Logger.Log(Pelmevia.Utility.WtLogLevel.Debug, string.Format("PelmeviaPrintPaginator >> Getting Page: {0}", pageNumber));
-                int Min = 1;
-                int Max = _pageCount;
+                int min = 1;
+                int max = _pageCount;
                 pageNumber = pageNumber + 1;
                 if (pageNumber == 1)
-                    printEngine.ShowPrintProgess(false, Min, Max, pageNumber, ((pageNumber - Min + 1) * 100) / (Max - Min + 1), 0, 0);
+                    printEngine.ShowPrintProgess(false, min, max, pageNumber, ((pageNumber - min + 1) * 100) / (max - min + 1), 0, 0);
 
-                DateTime _prevTime = DateTime.Now;
+                DateTime prevTime = DateTime.Now;
 
                 Grid pageGrid = this.printEngine.GeneratePrintPage(false, pageNumber);
                 PELMEVIA.Common.BL.Logger.Log(Pelmevia.Utility.WtLogLevel.Debug, string.Format("PelmeviaPrintPaginator >> Page {0} was generated.", pageNumber));
                 pageGrid.Measure(PageSize);
                 pageGrid.Arrange(new Rect(new Point(), PageSize));
 
-                DateTime _curTime = DateTime.Now;
-                double Diff = (_curTime - _prevTime).TotalMilliseconds;
-                double _estimateTime = Diff * (PageCount - pageNumber);
-                printEngine.ShowPrintProgess(false, Min, Max, pageNumber, ((pageNumber - Min + 1) * 100) / (Max - Min + 1), 0, (int)_estimateTime);
+                DateTime curTime = DateTime.Now;
+                double diff = (curTime - prevTime).TotalMilliseconds;
+                double estimateTime = diff * (PageCount - pageNumber);
+                printEngine.ShowPrintProgess(false, min, max, pageNumber, ((pageNumber - min + 1) * 100) / (max - min + 1), 0, (int)estimateTime);
 
                 if (printEngine.LabelEngineMode == LabelEngineCommon.LabelEngineMode.Full
                     && printEngine.IsWarned

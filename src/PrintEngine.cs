@@ -397,13 +397,13 @@ namespace Pelmevia.ZenviNix
                     return string.Empty;
                 }
 
-                System.Xml.XmlDocument xmlDocal = new System.Xml.XmlDocument();
-                xmlDocal.XmlResolver = null;
-                xmlDocal.Load(ticket.GetXmlStream());
-                System.Xml.XmlNamespaceManager nsMgr = new System.Xml.XmlNamespaceManager(xmlDocal.NameTable);
-                nsMgr.AddNamespace(xmlDocal.DocumentElement.Prefix, xmlDocal.DocumentElement.NamespaceURI);
+                System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
+                xmlDocument.XmlResolver = null;
+                xmlDocument.Load(ticket.GetXmlStream());
+                System.Xml.XmlNamespaceManager nsMgr = new System.Xml.XmlNamespaceManager(xmlDocument.NameTable);
+                nsMgr.AddNamespace(xmlDocument.DocumentElement.Prefix, xmlDocument.DocumentElement.NamespaceURI);
                 string xpath = string.Format("//psf:Feature[@name='{0}']/psf:Option", featureName);
-                System.Xml.XmlNode element = xmlDocal.SelectSingleNode(xpath, nsMgr);
+                System.Xml.XmlNode element = xmlDocument.SelectSingleNode(xpath, nsMgr);
                 if (element != null)
                 {
                     sValue = element.Attributes["name"].Value;
@@ -431,19 +431,19 @@ namespace Pelmevia.ZenviNix
                 {
                     return ticket;
                 }
-                System.Xml.XmlDocument xmlDocal = new System.Xml.XmlDocument();
-                xmlDocal.XmlResolver = null;
-                xmlDocal.Load(ticket.GetXmlStream());
-                System.Xml.XmlNamespaceManager nsMgr = new System.Xml.XmlNamespaceManager(xmlDocal.NameTable);
-                nsMgr.AddNamespace(xmlDocal.DocumentElement.Prefix, xmlDocal.DocumentElement.NamespaceURI);
+                System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
+                xmlDocument.XmlResolver = null;
+                xmlDocument.Load(ticket.GetXmlStream());
+                System.Xml.XmlNamespaceManager nsMgr = new System.Xml.XmlNamespaceManager(xmlDocument.NameTable);
+                nsMgr.AddNamespace(xmlDocument.DocumentElement.Prefix, xmlDocument.DocumentElement.NamespaceURI);
                 string xpath = string.Format("//psf:Feature[@name='{0}']/psf:Option", featureName);
-                System.Xml.XmlNode element = xmlDocal.SelectSingleNode(xpath, nsMgr);
+                System.Xml.XmlNode element = xmlDocument.SelectSingleNode(xpath, nsMgr);
                 if (element != null)
                 {
                     element.Attributes["name"].Value = newValue;
                 }
                 System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-                xmlDocal.Save(memoryStream);
+                xmlDocument.Save(memoryStream);
                 memoryStream.Position = 0;
                 newTicket = new System.Printing.PrintTicket(memoryStream);
             }
@@ -535,7 +535,7 @@ namespace Pelmevia.ZenviNix
                     Size aPageSize = GetPageSizeByLabelPageLayout();
                     // The paginator lays pages out at the label layout size, not at the printable
                     // area.
-                    PelmeviaPrintPaginator _currentPrintPaginator = new PelmeviaPrintPaginator(this, aPageSize);
+                    PelmeviaPrintPaginator currentPrintPaginator = new PelmeviaPrintPaginator(this, aPageSize);
                     string sPrinterName = string.Empty;
                     // Command prints and modes other than the designer use the configured name.
                     // The designer uses whatever queue the dialog holds.
@@ -550,7 +550,7 @@ namespace Pelmevia.ZenviNix
                     PrintQueue printQueue = null;
 
                     PrintServer localServer = new PrintServer();
-                    System.Printing.PrintQueueCollection queueColllection = localServer.GetPrintQueues(
+                    System.Printing.PrintQueueCollection queueCollection = localServer.GetPrintQueues(
                         new EnumeratedPrintQueueTypes[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections });
 
                     // This exception is caught below: logged in LabelerMain, rethrown elsewhere.
@@ -559,7 +559,7 @@ namespace Pelmevia.ZenviNix
                         throw new Exception("Label printer name is not set properly. Labeler print engine failed to print.");
                     }
                     // Case-insensitive match on either the short name or the full name.
-                    printQueue = queueColllection.Where(q => q.Name.ToLower() == sPrinterName.ToLower() || q.FullName.ToLower() == sPrinterName.ToLower()).FirstOrDefault();
+                    printQueue = queueCollection.Where(q => q.Name.ToLower() == sPrinterName.ToLower() || q.FullName.ToLower() == sPrinterName.ToLower()).FirstOrDefault();
                     if (printQueue == null)
                     {
                         // A name that matches no local or connected queue prints on the default
@@ -593,31 +593,31 @@ namespace Pelmevia.ZenviNix
                     // PageMediaSize takes 1/96-inch units, the same as the printable area above.
                     // It is set on the dialog's ticket, the one PrintDocument prints the job with.
                     LabelPrintDialog.PrintTicket.PageMediaSize = pm;
-                    PrintTicket defualtPT = LabelPrintDialog.PrintTicket;
-                    PrintTicketConverter _defualtPrintTicketConverter =
+                    PrintTicket defaultPT = LabelPrintDialog.PrintTicket;
+                    PrintTicketConverter defaultPrintTicketConverter =
                         new PrintTicketConverter(printQueue.FullName,
                             PrintTicketConverter.MaxPrintSchemaVersion);
                     byte[] ptContent =
-                        _defualtPrintTicketConverter.ConvertPrintTicketToDevMode(defualtPT,
+                        defaultPrintTicketConverter.ConvertPrintTicketToDevMode(defaultPT,
                             BaseDevModeType.PrinterDefault);
 
                     // The DEVMODE buffer is pinned only while PtrToStructure copies it into a
                     // managed struct, and is freed right after.
                     GCHandle pinnedPrintTicket = GCHandle.Alloc(ptContent, GCHandleType.Pinned);
                     IntPtr pDevModeDefaultSetting = pinnedPrintTicket.AddrOfPinnedObject();
-                    DEVMODE defualtProtectPT =
+                    DEVMODE defaultDevMode =
                         (DEVMODE)Marshal.PtrToStructure(pDevModeDefaultSetting, typeof(DEVMODE));
                     pinnedPrintTicket.Free();
                     // The resolved queue is set just before PrintDocument, so the job goes to that
                     // queue and not to the one the dialog had.
                     LabelPrintDialog.PrintQueue =printQueue; 
-                    LabelPrintDialog.PrintDocument(_currentPrintPaginator, "PelmeviaLabeler V7 print");
+                    LabelPrintDialog.PrintDocument(currentPrintPaginator, "PelmeviaLabeler V7 print");
                     // The dialog's ticket keeps this size for later jobs from this dialog.
                     LabelPrintDialog.PrintTicket.PageMediaSize = new PageMediaSize(printPageSize.Width, printPageSize.Height);
 
-                    defualtPT = null;
-                    _defualtPrintTicketConverter.Dispose();
-                    _defualtPrintTicketConverter = null;
+                    defaultPT = null;
+                    defaultPrintTicketConverter.Dispose();
+                    defaultPrintTicketConverter = null;
                     ptContent = null;
                     if (settingChanged == true)
                     {
@@ -903,7 +903,7 @@ namespace Pelmevia.ZenviNix
                     break;
                 case ElementType.StaticText:
                     {
-                        EditableTextBlock taticText = (desItem.Content as ContentControl).Template.FindName(Global.BARCODETEMPLATENAME,
+                        EditableTextBlock staticText = (desItem.Content as ContentControl).Template.FindName(Global.BARCODETEMPLATENAME,
                             desItem.Content as ContentControl)
                             as EditableTextBlock;
                         if (desItem.DisplayOnPrint)
@@ -915,7 +915,7 @@ namespace Pelmevia.ZenviNix
                         }
                         else
                         {
-                            sValue = taticText.Text;
+                            sValue = staticText.Text;
                         }
                     }
                     break;
@@ -972,8 +972,8 @@ namespace Pelmevia.ZenviNix
 
             #region use our Xml serialization mechansim  to set all deep copy properties
             XElement root = new XElement("Root");
-            //get orginal elements
-            DesignerItem originalDesignerItem = (deepItem.Content as DesignerItem);
+            // The copy's content, of the same type as the original's.
+            DesignerItem copiedContent = (deepItem.Content as DesignerItem);
             List<DesignerItem> itemList = new List<DesignerItem>();
             itemList.Add(item);//only need original item
             // Only the original item is serialized. Its settings are then read back into the copy
@@ -984,7 +984,7 @@ namespace Pelmevia.ZenviNix
             XElement designerItems = root.Elements("DesignerItems")
                     .Elements("DesignerItem").ToList().FirstOrDefault();
 
-            switch (originalDesignerItem.GetType().Name)
+            switch (copiedContent.GetType().Name)
             {
                 case "BarcodeDesignerItem":
                    (deepItem.Content as DesignerItem).FromXml(designerItems.Element("Barcode"), item.MappedType);
@@ -1210,23 +1210,23 @@ namespace Pelmevia.ZenviNix
         /// </summary>
         private void SetCopyObjectStartSeed(DesignerItem copyObject)
         {
-            DesignerItem orginalObject = _canvas.ChildItems.Cast<DesignerItem>().Where(p => p.ID == copyObject.ID).FirstOrDefault();
-            if (orginalObject != null)
+            DesignerItem originalObject = _canvas.ChildItems.Cast<DesignerItem>().Where(p => p.ID == copyObject.ID).FirstOrDefault();
+            if (originalObject != null)
             {
-                switch (orginalObject.MappedType)
+                switch (originalObject.MappedType)
                 {
                     case MappedTypeMode.Prompt:
                     case MappedTypeMode.TotalLabels:
 
                         break;
                     case MappedTypeMode.SerialNumber:
-                        SetCopyObjectStartSeedSerialNumber(copyObject, orginalObject);
+                        SetCopyObjectStartSeedSerialNumber(copyObject, originalObject);
                         break;
                     case MappedTypeMode.SerialAlpha:
-                        SetCopyObjectStartSeedSerialAlpha(copyObject, orginalObject);
+                        SetCopyObjectStartSeedSerialAlpha(copyObject, originalObject);
                         break;
                     case MappedTypeMode.Concatenate:
-                        SetCopyObjectStartSeedStringBuilder(copyObject, orginalObject);
+                        SetCopyObjectStartSeedStringBuilder(copyObject, originalObject);
                         break;
 
                     default:
@@ -1239,10 +1239,10 @@ namespace Pelmevia.ZenviNix
         /// Pieces of the copy are matched to pieces of the original by SubStringName, so piece
         /// names must be unique within one concatenation.
         /// </summary>
-        private static void SetCopyObjectStartSeedStringBuilder(DesignerItem copyObject, DesignerItem orginalObject)
+        private static void SetCopyObjectStartSeedStringBuilder(DesignerItem copyObject, DesignerItem originalObject)
         {
-            DynamicStringBuilderModel stringBuilderModelOrg = orginalObject.ItemType == ElementType.Barcode ? (orginalObject.Content as BarcodeDesignerItem).DynamicContentGeneratorM as DynamicStringBuilderModel :
-                orginalObject.ItemType == ElementType.StaticText ? (orginalObject.Content as StaticTextDesignerItem).DynamicContentGeneratorM as DynamicStringBuilderModel : null;
+            DynamicStringBuilderModel stringBuilderModelOrg = originalObject.ItemType == ElementType.Barcode ? (originalObject.Content as BarcodeDesignerItem).DynamicContentGeneratorM as DynamicStringBuilderModel :
+                originalObject.ItemType == ElementType.StaticText ? (originalObject.Content as StaticTextDesignerItem).DynamicContentGeneratorM as DynamicStringBuilderModel : null;
             DynamicStringBuilderModel stringBuilderModel = copyObject.ItemType == ElementType.Barcode ? (copyObject.Content as BarcodeDesignerItem).DynamicContentGeneratorM as DynamicStringBuilderModel :
                 copyObject.ItemType == ElementType.StaticText ? (copyObject.Content as StaticTextDesignerItem).DynamicContentGeneratorM as DynamicStringBuilderModel : null;
 
@@ -1256,8 +1256,8 @@ namespace Pelmevia.ZenviNix
                         if (subItem != null && subItemOrig.DynamicSerialNumberM.LastValueAsNextPrintNumber > 0 && subItemOrig.DynamicSerialNumberM.LastValueAsNextPrintNumber > 0)
                         {
                             int nStartNumber = 0;
-                            string sStratValue = subItemOrig.DynamicSerialNumberM.GetContentGenerated(subItemOrig.DynamicSerialNumberM.LastValueAsNextPrintNumber);
-                            if (!string.IsNullOrEmpty(sStratValue) && int.TryParse(sStratValue, out nStartNumber))
+                            string sStartValue = subItemOrig.DynamicSerialNumberM.GetContentGenerated(subItemOrig.DynamicSerialNumberM.LastValueAsNextPrintNumber);
+                            if (!string.IsNullOrEmpty(sStartValue) && int.TryParse(sStartValue, out nStartNumber))
                             {
                                 subItem.DynamicSerialNumberM.StartAtSeed = nStartNumber;
                             }
@@ -1278,10 +1278,10 @@ namespace Pelmevia.ZenviNix
         /// The alpha seed is the generated string itself. An empty string leaves the copy's seed
         /// unchanged.
         /// </summary>
-        private static void SetCopyObjectStartSeedSerialAlpha(DesignerItem copyObject, DesignerItem orginalObject)
+        private static void SetCopyObjectStartSeedSerialAlpha(DesignerItem copyObject, DesignerItem originalObject)
         {
-            DynamicSerialAlphaModel serialAlphaModelOrg = orginalObject.ItemType == ElementType.Barcode ? (orginalObject.Content as BarcodeDesignerItem).DynamicContentGeneratorM as DynamicSerialAlphaModel :
-                orginalObject.ItemType == ElementType.StaticText ? (orginalObject.Content as StaticTextDesignerItem).DynamicContentGeneratorM as DynamicSerialAlphaModel : null;
+            DynamicSerialAlphaModel serialAlphaModelOrg = originalObject.ItemType == ElementType.Barcode ? (originalObject.Content as BarcodeDesignerItem).DynamicContentGeneratorM as DynamicSerialAlphaModel :
+                originalObject.ItemType == ElementType.StaticText ? (originalObject.Content as StaticTextDesignerItem).DynamicContentGeneratorM as DynamicSerialAlphaModel : null;
             DynamicSerialAlphaModel serialAlphaModel = copyObject.ItemType == ElementType.Barcode ? (copyObject.Content as BarcodeDesignerItem).DynamicContentGeneratorM as DynamicSerialAlphaModel :
                 copyObject.ItemType == ElementType.StaticText ? (copyObject.Content as StaticTextDesignerItem).DynamicContentGeneratorM as DynamicSerialAlphaModel : null;
             if (serialAlphaModelOrg != null && serialAlphaModelOrg.LastValueAsNextPrint)
@@ -1301,11 +1301,11 @@ namespace Pelmevia.ZenviNix
         /// Only a positive LastValueAsNextPrintNumber moves the seed. A generated value that does
         /// not parse as an int leaves the copy's seed unchanged.
         /// </summary>
-        private static void SetCopyObjectStartSeedSerialNumber(DesignerItem copyObject, DesignerItem orginalObject)
+        private static void SetCopyObjectStartSeedSerialNumber(DesignerItem copyObject, DesignerItem originalObject)
         {
-            DynamicSerialNumberModel serialNumberModelOrg = orginalObject.ItemType == ElementType.Barcode ? 
-                (orginalObject.Content as BarcodeDesignerItem).DynamicContentGeneratorM as DynamicSerialNumberModel :
-                orginalObject.ItemType == ElementType.StaticText ? (orginalObject.Content as StaticTextDesignerItem).DynamicContentGeneratorM as DynamicSerialNumberModel : null;
+            DynamicSerialNumberModel serialNumberModelOrg = originalObject.ItemType == ElementType.Barcode ? 
+                (originalObject.Content as BarcodeDesignerItem).DynamicContentGeneratorM as DynamicSerialNumberModel :
+                originalObject.ItemType == ElementType.StaticText ? (originalObject.Content as StaticTextDesignerItem).DynamicContentGeneratorM as DynamicSerialNumberModel : null;
             DynamicSerialNumberModel serialNumberModel = copyObject.ItemType == ElementType.Barcode ? (copyObject.Content as BarcodeDesignerItem).DynamicContentGeneratorM as DynamicSerialNumberModel :
                 copyObject.ItemType == ElementType.StaticText ? (copyObject.Content as StaticTextDesignerItem).DynamicContentGeneratorM as DynamicSerialNumberModel : null;
             if (serialNumberModelOrg != null && serialNumberModelOrg.LastValueAsNextPrint)
@@ -1507,12 +1507,12 @@ namespace Pelmevia.ZenviNix
                     else
                     {
                         //calculate index after blank  copy
-                        int nSNRowNumber = 0, nISNRowNumbbber = 0, nDSRowNumber = 0, nLabelCounter = 1, nLabelTotal = 1, nCopyCounter = 1, nCopyTotal = 1, nPromptNumber = 0;
+                        int nSNRowNumber = 0, nISNRowNumber = 0, nDSRowNumber = 0, nLabelCounter = 1, nLabelTotal = 1, nCopyCounter = 1, nCopyTotal = 1, nPromptNumber = 0;
                         // Numbers after the blanks start at 1, so counters and serials are not
                         // shifted by the skipped cells.
-                        CalculateNumbers(labelNumber - blankLabels, ref nSNRowNumber, ref nISNRowNumbbber, ref nDSRowNumber, ref nLabelCounter, ref nLabelTotal, ref nCopyCounter, ref nCopyTotal, ref nPromptNumber);
+                        CalculateNumbers(labelNumber - blankLabels, ref nSNRowNumber, ref nISNRowNumber, ref nDSRowNumber, ref nLabelCounter, ref nLabelTotal, ref nCopyCounter, ref nCopyTotal, ref nPromptNumber);
 
-                        buildPreviewResult = BuildOneLabel(IsPrintPreview, nSNRowNumber, nISNRowNumbbber, nDSRowNumber, nLabelCounter, nLabelTotal, nCopyCounter, nCopyTotal, nPromptNumber, labelNumber - blankLabels);
+                        buildPreviewResult = BuildOneLabel(IsPrintPreview, nSNRowNumber, nISNRowNumber, nDSRowNumber, nLabelCounter, nLabelTotal, nCopyCounter, nCopyTotal, nPromptNumber, labelNumber - blankLabels);
 
                         if (!buildPreviewResult.Key)
                         {
@@ -1607,7 +1607,7 @@ namespace Pelmevia.ZenviNix
         /// Matches the short queue name only, ignoring case. A dialog is created only when a queue
         /// is found.
         /// </summary>
-        private void SetSelectedPrinter(string p)
+        private void SetSelectedPrinter(string printerName)
         {
             try
             {
@@ -1615,7 +1615,7 @@ namespace Pelmevia.ZenviNix
                 PrintQueueCollection printQueuesOnLocalServer = printServer.GetPrintQueues(
                     new EnumeratedPrintQueueTypes[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections });
 
-                PrintQueue pq = printQueuesOnLocalServer.Where(q => q.Name.ToLower() == p.ToLower()).FirstOrDefault();
+                PrintQueue pq = printQueuesOnLocalServer.Where(q => q.Name.ToLower() == printerName.ToLower()).FirstOrDefault();
                 if (pq != null)
                 {
                     if (LabelPrintDialog == null)
@@ -1767,10 +1767,10 @@ namespace Pelmevia.ZenviNix
                     {
                         // With a data source, printedLabels is copies x labels x rows. A table
                         // with zero rows keeps labelTotal at printedLabels / copies.
-                        int nTolalItmes = _dataSourceTable.Rows.Count;
-                        if ((printedLabels > 0) && (nTolalItmes > 0))//_dataSourceTable is not null
+                        int nTotalItems = _dataSourceTable.Rows.Count;
+                        if ((printedLabels > 0) && (nTotalItems > 0))//_dataSourceTable is not null
                         {
-                            labelTotal = (printedLabels / copies) / nTolalItmes;
+                            labelTotal = (printedLabels / copies) / nTotalItems;
                             // Collated with a data source. Example: copies 2, rows 2 and labels 3
                             // give 12 printed labels and nRangePerDBItem 3. Prints 1-3 use row 0,
                             // 4-6 row 1, 7-9 row 0 again and 10-12 row 1. snRowNumber and
@@ -1779,20 +1779,20 @@ namespace Pelmevia.ZenviNix
                             // then repeat.
                             if (!consecutive)
                             {
-                                int nRangePerDBItem = printedLabels / (copies * nTolalItmes);
+                                int nRangePerDBItem = printedLabels / (copies * nTotalItems);
                                 //counters for sn objects
                                 snRowNumber = (printNumber - 1) % (nRangePerDBItem );
 
                                 //counter mainly for database objects
-                                dsRowNumber = ((printNumber - 1) / nRangePerDBItem) % nTolalItmes;
+                                dsRowNumber = ((printNumber - 1) / nRangePerDBItem) % nTotalItems;
 
                                 //stuff you need for the square bracket variabes
                                 labelCounter = ((printNumber - 1) % nRangePerDBItem) + 1;
-                                copyCounter = ((printNumber - 1) / (nTolalItmes * nRangePerDBItem)) + 1;
+                                copyCounter = ((printNumber - 1) / (nTotalItems * nRangePerDBItem)) + 1;
 
                                 promptNumber = (printNumber - 1) % (printedLabels / copies);
 
-                                iSNRowNumber = (printNumber - 1) % ( nTolalItmes * nRangePerDBItem );
+                                iSNRowNumber = (printNumber - 1) % ( nTotalItems * nRangePerDBItem );
                                 return;
                             }
                             else
@@ -1803,7 +1803,7 @@ namespace Pelmevia.ZenviNix
                                 // goes 0,0,1,1,2,2 within each block, copyCounter alternates 1,2,
                                 // and promptNumber and iSNRowNumber go 0,0,1,1,...,5,5 across the
                                 // whole run.
-                                int nRangePerDBItem = printedLabels / nTolalItmes;
+                                int nRangePerDBItem = printedLabels / nTotalItems;
                                 //counter mainly for database objects
                                 dsRowNumber = (printNumber - 1) / nRangePerDBItem;
                                 //counters for sn objects
@@ -2068,10 +2068,10 @@ namespace Pelmevia.ZenviNix
                 nRow = printingLabelNumber % _pageSetup.LabelsDown;
             }
 
-            SetLableLayout(grid, canvas, nCol, nRow);
+            SetLabelLayout(grid, canvas, nCol, nRow);
         }
 
-        private void SetLableLayout(Grid grid, Canvas label, int cols, int rows)
+        private void SetLabelLayout(Grid grid, Canvas label, int cols, int rows)
         {
             Grid.SetRow(label, rows);
             Grid.SetColumn(label, cols);
@@ -2126,7 +2126,7 @@ namespace Pelmevia.ZenviNix
         /// shown on print are still added to copyObjects, so bindings to hidden objects still
         /// resolve.
         /// </summary>
-        private KeyValuePair<bool, Canvas> BuildOneLabel(bool IsPrintPrevew, int snRowNumber,
+        private KeyValuePair<bool, Canvas> BuildOneLabel(bool IsPrintPreview, int snRowNumber,
             int iSNRowNumber, int dsRowNumber, int labelCounter, int labelTotal, int copyCounter, int copyTotal,
             int promptNumber, int printingNumber)
         {
@@ -2153,19 +2153,19 @@ namespace Pelmevia.ZenviNix
                         if (copyObject.ItemType == ElementType.Barcode)
                         {
                             success = SetBarcodeObjectPrintValue(snRowNumber,
-                                iSNRowNumber, dsRowNumber, promptNumber, IsPrintPrevew, printingNumber,
+                                iSNRowNumber, dsRowNumber, promptNumber, IsPrintPreview, printingNumber,
                                 labelCanvas, ref result, ref promptAtPrintM, copyObjects, copyObject);
                         }
                         else if (copyObject.ItemType == ElementType.StaticText)
                         {
                             success = SetTextObjectPrintValue(snRowNumber, iSNRowNumber, dsRowNumber,
                                 promptNumber, labelCounter, labelTotal, copyCounter, copyTotal,
-                                IsPrintPrevew, printingNumber,
+                                IsPrintPreview, printingNumber,
                                 ref result, copyObjects, copyObject);
                         }
                         else if (copyObject.ItemType == ElementType.Picture)
                         {
-                            success = SetImageObjectPrintValue(dsRowNumber, promptNumber, IsPrintPrevew,
+                            success = SetImageObjectPrintValue(dsRowNumber, promptNumber, IsPrintPreview,
                                 ref result, ref promptAtPrintM, origItem, copyObject, ref isImage);
                         }
 
@@ -2281,7 +2281,7 @@ namespace Pelmevia.ZenviNix
         /// the data-source file. Any failure while loading shows Resources/InvalidFile.png. A
         /// missing row returns false, so the picture is left off.
         /// </summary>
-        private bool SetImageObjectPrintValue(int rowNumber, int promptNumber, bool IsPrintPrevew,
+        private bool SetImageObjectPrintValue(int rowNumber, int promptNumber, bool IsPrintPreview,
             ref KeyValuePair<bool, Canvas> result, ref PromptAtPrintModel promptAtPrintM,
             DesignerItem item, DesignerItem copyObject, ref bool DatabaseSource)
         {
@@ -2392,7 +2392,7 @@ namespace Pelmevia.ZenviNix
                     // In preview the design-time picture stays. When printing, the prompt value is
                     // loaded as an image URI and decoded at the object's size when that size is
                     // set.
-                    if (!IsPrintPrevew)
+                    if (!IsPrintPreview)
                     {
                         try
                         {
@@ -2460,8 +2460,8 @@ namespace Pelmevia.ZenviNix
         /// Text values. Tag keeps the raw value before formatting, and GetDesignerItemValue hands
         /// it to objects bound to this one. A data row past the table fails the object.
         /// </summary>
-        private bool SetTextObjectPrintValue(int snRowNumber, int iSNRowNumuber, int dsRowNumber, int promptNumber,
-            int labelCounter, int labelTotal, int copyCounter, int copyTotal, bool IsPrintPrevew, int labelNumber,
+        private bool SetTextObjectPrintValue(int snRowNumber, int iSNRowNumber, int dsRowNumber, int promptNumber,
+            int labelCounter, int labelTotal, int copyCounter, int copyTotal, bool IsPrintPreview, int labelNumber,
             ref KeyValuePair<bool, Canvas> result, List<UIElement> copyObjects, DesignerItem copyObject)
         {
             bool success = true;
@@ -2514,11 +2514,11 @@ namespace Pelmevia.ZenviNix
                         else
                         {
                             //if the last print index number is 3 , and we are on label print number 4, keep the old values
-                            sValue = serialNumberModel.GetContentGenerated(iSNRowNumuber);
+                            sValue = serialNumberModel.GetContentGenerated(iSNRowNumber);
                             objectText.Text = GetFormattedValue(copyObject, sValue);
                             // Serials that continue from the last print use iSNRowNumber and
                             // record it for UpdateLastPrintIndexNumber.
-                            AddLastPrintNumber(copyObject.ID, "", iSNRowNumuber); //keep last value as next print index number
+                            AddLastPrintNumber(copyObject.ID, "", iSNRowNumber); //keep last value as next print index number
                         }
                         copyObject.Tag = sValue; //save the orginal calculated value, may for latter use
                     }
@@ -2537,9 +2537,9 @@ namespace Pelmevia.ZenviNix
                         else
                         {
                             //if the last print index number is 3 , and we are on label print number 4, keep the old values
-                            sValue = serialAlphaModel.GetContentGenerated(iSNRowNumuber);
+                            sValue = serialAlphaModel.GetContentGenerated(iSNRowNumber);
                             objectText.Text = GetFormattedValue(copyObject, sValue);
-                            AddLastPrintNumber(copyObject.ID, "", iSNRowNumuber); //keep last value as next print index number
+                            AddLastPrintNumber(copyObject.ID, "", iSNRowNumber); //keep last value as next print index number
                         }
                         copyObject.Tag = sValue; //save the orginal calculated value, may for latter use
                     }
@@ -2558,7 +2558,7 @@ namespace Pelmevia.ZenviNix
                     break;
 
                 case MappedTypeMode.Prompt:
-                    if (!IsPrintPrevew)
+                    if (!IsPrintPreview)
                     {
                         try
                         {
@@ -2645,7 +2645,7 @@ namespace Pelmevia.ZenviNix
                                 }
                                 else
                                 {
-                                    item = GetSubStringValue(p, copyObject, bBlank, snRowNumber, iSNRowNumuber, dsRowNumber, promptNumber, IsPrintPrevew, labelCounter, labelTotal, copyCounter, copyTotal);
+                                    item = GetSubStringValue(p, copyObject, bBlank, snRowNumber, iSNRowNumber, dsRowNumber, promptNumber, IsPrintPreview, labelCounter, labelTotal, copyCounter, copyTotal);
                                 }
                                 bBlank = string.IsNullOrEmpty(item);
                                 sSBText += item;
@@ -2678,7 +2678,7 @@ namespace Pelmevia.ZenviNix
         /// and returns false.
         /// </summary>
         private bool SetBarcodeObjectPrintValue(int snRowNumber, int iSNRowNumber, int dsRowNumber, int promptNumber,
-            bool IsPrintPrevew, int labelNumber, Canvas canvasLabel, ref KeyValuePair<bool, Canvas> result, 
+            bool IsPrintPreview, int labelNumber, Canvas canvasLabel, ref KeyValuePair<bool, Canvas> result, 
             ref PromptAtPrintModel promptAtPrintM, List<UIElement> copyObjects, DesignerItem copyObject)
         {
             bool success = true;
@@ -2766,7 +2766,7 @@ namespace Pelmevia.ZenviNix
                     break;
                 case MappedTypeMode.Prompt:
                     objectText.ActualCode = "";
-                    if (!IsPrintPrevew)
+                    if (!IsPrintPreview)
                     {
                         try
                         {
@@ -2861,7 +2861,7 @@ namespace Pelmevia.ZenviNix
                                 {
                                     // Barcode concatenations pass 1 for the label and copy
                                     // counters and totals, so those pieces always read 1 here.
-                                    item = GetSubStringValue(p, copyObject, bBlank, snRowNumber, iSNRowNumber, dsRowNumber, promptNumber, IsPrintPrevew, 1, 1, 1, 1);
+                                    item = GetSubStringValue(p, copyObject, bBlank, snRowNumber, iSNRowNumber, dsRowNumber, promptNumber, IsPrintPreview, 1, 1, 1, 1);
                                 }
                                 bBlank = string.IsNullOrEmpty(item);
                                 // One piece can go to the encoded value, the caption, both or
@@ -3129,7 +3129,7 @@ namespace Pelmevia.ZenviNix
                         {
                             // Prompt answers for pieces are keyed as the object name, a space,
                             // then the prompt object name.
-                            string stringBuilderPrompName = item.ObjectName + " " + stringBuilder.DynamicPromptAtPrintM.ObjectName;
+                            string stringBuilderPromptName = item.ObjectName + " " + stringBuilder.DynamicPromptAtPrintM.ObjectName;
 
                             // promptNumber past the end of PromptValues throws
                             // ArgumentOutOfRangeException; BuildOneLabel catches it and shows the
@@ -3137,7 +3137,7 @@ namespace Pelmevia.ZenviNix
                             List<PelmeviaPrompt> promptList = PromptValues[promptNumber];
                             if (promptList != null)
                             {
-                                PelmeviaPrompt pelmeviaPrompt = promptList.Where(p => p.ObjectName == stringBuilderPrompName).FirstOrDefault();
+                                PelmeviaPrompt pelmeviaPrompt = promptList.Where(p => p.ObjectName == stringBuilderPromptName).FirstOrDefault();
                                 if (pelmeviaPrompt != null)
                                 {
                                     subValue = pelmeviaPrompt.ObjectValue;

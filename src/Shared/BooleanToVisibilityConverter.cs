@@ -19,14 +19,14 @@ namespace Pelmevia.ZenviNix.Shared
         {
             var val = (bool)value;
 
-            var paramIsIndex = false;
+            var isInverted = false;
             if(parameter != null && parameter.ToString() == "1")
             {
-                paramIsIndex = true;
+                isInverted = true;
             }
 
             var visibility = Visibility.Collapsed;
-            if (!paramIsIndex)
+            if (!isInverted)
             {
                 visibility = val ? Visibility.Visible : Visibility.Collapsed;
             }
