@@ -7,6 +7,7 @@ using DiagramDesigner;
 using LabelEngineCommon;
 using Pelmevia.ZenviNix;
 using PELMEVIA.Common.Model;
+using PELMEVIA.WPF.Controls;
 
 namespace ZenviNix.Example
 {
@@ -97,8 +98,8 @@ namespace ZenviNix.Example
                 Height = 40,
                 Content = content
             };
-            Canvas.SetLeft(item, leftInch * 96);
-            Canvas.SetTop(item, topInch * 96);
+            Canvas.SetLeft(item, DipHelper.InchToDip(leftInch));
+            Canvas.SetTop(item, DipHelper.InchToDip(topInch));
             return item;
         }
     }
